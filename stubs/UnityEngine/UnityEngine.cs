@@ -104,7 +104,7 @@ namespace UnityEngine
 			clone.transform.rotation = transform.rotation;
 			foreach (Component c in components.Skip(1))
 				clone.components.Add(c.CopyTo(clone));
-			foreach (Transform child in transform.children.ToArray())
+			foreach (Transform child in transform.children)
 				child.gameObject.Clone(clone.transform, child.name);
 			return clone;
 		}
