@@ -73,9 +73,9 @@ public class SpawnTest : MonoBehaviour
             if (spawn_instance != null)
             {
                 Destroy(spawn_instance);
-                // Destroying the instance also stops the action camera, whose transforms belong to
-                // the instance.
-                action_camera = false;
+                // Destroying the instance also ends the action camera, whose transforms belong to
+                // the instance, and puts back the camera's pose.
+                End_ActionCamera(null);
             }
         }
 

@@ -140,11 +140,9 @@ public class JobTests
 		spawn.Start_ActionCamera(new ActionCameraParam());
 		Frame(spawn, true, 1, 0);
 		Assert.Equal((new Vector3(4, 0, 0), new Vector3(-1, 0, 0)), Pose(spawn));
-		// Release deletes the clone and stops the action camera, so End has no pose to restore.
+		// Release deletes the clone and ends the action camera, which puts back the pose.
 		Frame(spawn, false, 1, 0);
-		spawn.End_ActionCamera(null);
-		Frame(spawn, false, 1, 0);
-		Assert.Equal(new Vector3(4, 0, 0), spawn.transform.position);
+		Assert.Equal((rest, new Vector3(0, 0, 1)), Pose(spawn));
 
 		spawn = Scene();
 		Frame(spawn, true, 0, 0);
