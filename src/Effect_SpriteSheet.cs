@@ -20,6 +20,12 @@ public class Effect_SpriteSheet : MonoBehaviour
         if (Application.isPlaying)
             mat = renderer.material;
 	}
+
+	public virtual void OnDestroy()
+	{
+		if (Application.isPlaying)
+			Destroy(mat);
+	}
 	
 	public virtual void LateUpdate()
 	{

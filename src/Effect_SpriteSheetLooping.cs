@@ -26,6 +26,11 @@ public class Effect_SpriteSheetLooping : MonoBehaviour
         mat = renderer.material;
         loop_count = 0;
 	}
+
+	public virtual void OnDestroy()
+	{
+		Destroy(mat);
+	}
 	
 	public virtual void Update()
 	{

@@ -74,7 +74,7 @@ namespace UnityEngine
 	{
 		public virtual string name { get; set; }
 		public static Object Instantiate(Object original) => ((GameObject)original).Clone(null, original.name + "(Clone)");
-		public static void Destroy(Object obj) => GameObject.roots.Remove((GameObject)obj);
+		public static void Destroy(Object obj) => GameObject.roots.Remove(obj as GameObject);
 	}
 
 	public class GameObject : Object
@@ -160,7 +160,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class Material { public Vector2 mainTextureOffset; }
+	public class Material : Object { public Vector2 mainTextureOffset; }
 
 	public class Renderer : Component
 	{
