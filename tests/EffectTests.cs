@@ -4,7 +4,7 @@ using System.Linq;
 using Xunit;
 
 // One class, so that the tests, which share the stand-in's statics, never run in parallel.
-public class JobTests
+public class EffectTests
 {
 	static readonly Vector3 rest = new Vector3(0, 0, -10);
 
